@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -37,11 +38,15 @@ public abstract class app_test : IDisposable
 	public void Dispose()
 	{
 		api.StopAsync().Wait();
+		foreach (string phone in phones)
+			Directory.Delete(phone, true);
 	}
+
+	readonly List<string> phones = new List<string>();
 
 	protected void new_phone()
 	{
-		Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+		phones.Add(Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName);
 		app = scene.build();
 	}
 
@@ -73,7 +78,7 @@ public abstract class app_test : IDisposable
 
 	protected static string image(int width, int height, bool jpeg)
 	{
-		string path = Path.GetTempFileName();
+		string path = Path.Combine(Application.persistentDataPath, "photo_" + width + "x" + height + (jpeg ? ".jpg" : ".png"));
 		byte[] pixels = Enumerable.Range(0, width * height * 3).Select(i => (byte)i).ToArray();
 		using (FileStream file = File.Create(path))
 		{
