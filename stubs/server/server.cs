@@ -42,7 +42,7 @@ public class server
 		app.MapGet("/GRAM/v1/uploads/{name}", (string name) =>
 		{
 			lock (s)
-				return s.images.TryGetValue(name, out var image) ? Results.Bytes(image.data, image.type) : Results.NotFound();
+				return s.images.TryGetValue(name, out var image) ? Results.Bytes(image.data, image.type) : error("No such image", 404);
 		});
 		app.MapGet("/api/mt/SendSMS", (string number, string text) =>
 		{
