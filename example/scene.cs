@@ -208,7 +208,7 @@ public class scene
 		return tex == null ? "none" : tex == placeholder ? "placeholder" : tex.width + "x" + tex.height;
 	}
 
-	static string colour(Color c)
+	public static string colour(Color c)
 	{
 		return colours.First(k => k.Value.Equals(c)).Key;
 	}

@@ -56,7 +56,7 @@ public class rule_tests : app_test
 		{
 			gram_data.my_issues_dict[0] = new List<string> { "1", "t", "d", "", "2026-01-01 00:00:00", status.ToString(), "none", "none" };
 			app.my_card.update_card(0);
-			colours[status] = string.Join(" ", new[] { app.my_card.approved_img, app.my_card.action_img, app.my_card.solved_img }.Select(i => scene.colours.First(c => c.Value.Equals(i.color)).Key));
+			colours[status] = string.Join(" ", new[] { app.my_card.approved_img, app.my_card.action_img, app.my_card.solved_img }.Select(i => scene.colour(i.color)));
 		}
 		Assert.Equal(new[] { "white white white", "blue white white", "blue yellow white", "blue yellow green" }, colours);
 	}
