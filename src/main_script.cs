@@ -648,6 +648,7 @@ public class main_script : MonoBehaviour {
 
     public void logout_clicked()
     {
+        PlayerPrefs.DeleteKey("User_ApiKey");
         upload_pic.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
         title.text = string.Empty;
         description.text = string.Empty;

@@ -118,6 +118,8 @@ public class job_tests : app_test
 		run("back", "Yes");
 		Assert.True(app.ended);
 		Assert.StartsWith("panels: start_panel register_panel\n", run("click main logout_clicked"));
+		app = scene.build();
+		Assert.StartsWith("panels: start_panel register_panel\n", app.screen());
 	}
 
 	[Fact]

@@ -211,6 +211,13 @@ namespace UnityEngine
 			File.WriteAllText(file, JsonSerializer.Serialize(prefs));
 		}
 
+		public static void DeleteKey(string key)
+		{
+			Dictionary<string, string> prefs = load();
+			prefs.Remove(key);
+			File.WriteAllText(file, JsonSerializer.Serialize(prefs));
+		}
+
 		public static void SetInt(string key, int value)
 		{
 			SetString(key, value.ToString());
