@@ -813,7 +813,7 @@ public class main_script : MonoBehaviour {
         WWWForm form = new WWWForm();
         form.AddField("user_id", userId);
         form.AddField("task_id", taskId);
-        form.AddBinaryData("image", bytes, "image_" + userId + "_" + taskId + ".jpg", "image/png");
+        form.AddBinaryData("image", bytes, "image_" + userId + "_" + taskId + ".png", "image/png");
 
         WWW upload = new WWW(url, form);
 
