@@ -40,6 +40,7 @@ public class update_my_issue_card : MonoBehaviour
 	
 	public void reset_card()
 	{
+		Destroy(issue_image.overrideSprite);
 		issue_image.overrideSprite	= Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height),new Vector2(0.5f, 0.5f));
 		issue_title.text			= string.Empty;
 		issue_description.text		= string.Empty;
@@ -54,6 +55,7 @@ public class update_my_issue_card : MonoBehaviour
 
 	public void update_card(int issue_num)
 	{
+		Destroy(issue_image.overrideSprite);
 		issue_image.overrideSprite	= Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 
 		if (gram_data.my_issue_tol==0) 
@@ -77,6 +79,7 @@ public class update_my_issue_card : MonoBehaviour
 		{
 			Texture2D ntex					= gram_data.tex_array_report[issue_num];
 
+			Destroy(issue_image.overrideSprite);
 			issue_image.overrideSprite		= Sprite.Create(ntex, new Rect(0, 0, ntex.width, ntex.height),new Vector2(0.5f, 0.5f));
 		}
 

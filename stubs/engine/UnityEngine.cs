@@ -20,6 +20,11 @@ namespace UnityEngine
 		{
 			return GameObject.all.Where(g => g.activeSelf).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
 		}
+
+		// Frees nothing: the garbage collector takes what is no longer referenced.
+		public static void Destroy(Object obj)
+		{
+		}
 	}
 
 	public class GameObject : Object
