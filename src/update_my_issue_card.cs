@@ -143,6 +143,6 @@ public class update_my_issue_card : MonoBehaviour
 	{
 		fullscreen_panel.SetActive(true);
 		fullscreen_image_script fix	= FindObjectOfType<fullscreen_image_script>();
-		fix.open_fullscreen(gram_data.tex_array_report[gram_data.my_issue_num]);
+		fix.open_fullscreen(gram_data.tex_array_report.ContainsKey(gram_data.my_issue_num) ? gram_data.tex_array_report[gram_data.my_issue_num] : tex);
 	}
 }

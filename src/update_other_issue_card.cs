@@ -130,6 +130,6 @@ public class update_other_issue_card : MonoBehaviour
 	{
 		fullscreen_panel.SetActive(true);
 		fullscreen_image_script fix	= FindObjectOfType<fullscreen_image_script>();
-		fix.open_fullscreen(gram_data.tex_array_feed[gram_data.other_issue_num]);
+		fix.open_fullscreen(gram_data.tex_array_feed.ContainsKey(gram_data.other_issue_num) ? gram_data.tex_array_feed[gram_data.other_issue_num] : tex);
 	}
 }

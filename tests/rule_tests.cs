@@ -73,5 +73,6 @@ public class rule_tests : app_test
 		Assert.Equal(20, Directory.GetFiles(Application.persistentDataPath, "feeds_*").Length);
 		Assert.Contains("feed: \"issue20\", \"about issue20\", Created On : ", run(string.Join("\n", Enumerable.Repeat("click main other_issues_next_btn", 20))));
 		Assert.Contains("image placeholder", app.screen());
+		Assert.Contains("full screen: placeholder", run("click feedcard open_fullscreen"));
 	}
 }
