@@ -8,13 +8,13 @@ public class save_email : MonoBehaviour
       gameObject.GetComponent<InputField>().text = PlayerPrefs.GetString("User_Email");
       InputField mainInputField = gameObject.GetComponent<InputField>();
       InputField.SubmitEvent se = new InputField.SubmitEvent();
-      se.AddListener(SubmitName);
+      se.AddListener(SubmitEmail);
       mainInputField.onEndEdit = se;
     }
 
-    private void SubmitName(string arg0)
+    private void SubmitEmail(string email)
     {
-	  PlayerPrefs.SetString("User_Email", arg0);
+	  PlayerPrefs.SetString("User_Email", email);
     }
 
 }

@@ -5,16 +5,16 @@ public class save_mobile : MonoBehaviour
 {
     void Start()
     {
-      gameObject.GetComponent<InputField>().text = PlayerPrefs.GetString("User_Mobile").ToString();
+      gameObject.GetComponent<InputField>().text = PlayerPrefs.GetString("User_Mobile");
       InputField mainInputField = gameObject.GetComponent<InputField>();
       InputField.SubmitEvent se = new InputField.SubmitEvent();
-      se.AddListener(SubmitName);
+      se.AddListener(SubmitMobile);
       mainInputField.onEndEdit = se;
     }
 
-    private void SubmitName(string arg0)
+    private void SubmitMobile(string mobile)
     {
-	  PlayerPrefs.SetString("User_Mobile", arg0);
+	  PlayerPrefs.SetString("User_Mobile", mobile);
     }
 
 }

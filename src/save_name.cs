@@ -12,9 +12,9 @@ public class save_name : MonoBehaviour
       mainInputField.onEndEdit = se;
     }
 
-    private void SubmitName(string arg0)
+    private void SubmitName(string name)
     {
-	  PlayerPrefs.SetString("User_Name", arg0);
+	  PlayerPrefs.SetString("User_Name", name);
     }
 
 }

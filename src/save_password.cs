@@ -8,13 +8,13 @@ public class save_password : MonoBehaviour
       gameObject.GetComponent<InputField>().text = PlayerPrefs.GetString("User_Password");
       InputField mainInputField = gameObject.GetComponent<InputField>();
       InputField.SubmitEvent se = new InputField.SubmitEvent();
-      se.AddListener(SubmitName);
+      se.AddListener(SubmitPassword);
       mainInputField.onEndEdit = se;
     }
 
-    private void SubmitName(string arg0)
+    private void SubmitPassword(string password)
     {
-	  PlayerPrefs.SetString("User_Password", arg0);
+	  PlayerPrefs.SetString("User_Password", password);
     }
 
 }

@@ -8,12 +8,12 @@ public class save_pincode : MonoBehaviour
       gameObject.GetComponent<InputField>().text = PlayerPrefs.GetString("User_Pincode");
       InputField mainInputField = gameObject.GetComponent<InputField>();
       InputField.SubmitEvent se = new InputField.SubmitEvent();
-      se.AddListener(SubmitName);
+      se.AddListener(SubmitPincode);
       mainInputField.onEndEdit = se;
     }
 
-    private void SubmitName(string arg0)
+    private void SubmitPincode(string pincode)
     {
-	  PlayerPrefs.SetString("User_Pincode", arg0);
+	  PlayerPrefs.SetString("User_Pincode", pincode);
     }
 }
