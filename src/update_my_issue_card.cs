@@ -142,7 +142,7 @@ public class update_my_issue_card : MonoBehaviour
 	public void open_fullscreen()
 	{
 		fullscreen_panel.SetActive(true);
-		fullscreen_image_script fix	= FindObjectOfType<fullscreen_image_script>();
-		fix.open_fullscreen(gram_data.tex_array_report.ContainsKey(gram_data.my_issue_num) ? gram_data.tex_array_report[gram_data.my_issue_num] : tex);
+		fullscreen_image_script _fullscreen_image_script	= FindObjectOfType<fullscreen_image_script>();
+		_fullscreen_image_script.open_fullscreen(gram_data.tex_array_report.ContainsKey(gram_data.my_issue_num) ? gram_data.tex_array_report[gram_data.my_issue_num] : tex);
 	}
 }

@@ -95,7 +95,7 @@ public class update_other_issue_card : MonoBehaviour
 		}
 	}
 
-	IEnumerator download_img_1(WWW www_img)
+	IEnumerator download_img(WWW www_img)
 	{
 		Handheld.SetActivityIndicatorStyle(AndroidActivityIndicatorStyle.Small);
 		Handheld.StartActivityIndicator();
@@ -129,7 +129,7 @@ public class update_other_issue_card : MonoBehaviour
 	public void open_fullscreen()
 	{
 		fullscreen_panel.SetActive(true);
-		fullscreen_image_script fix	= FindObjectOfType<fullscreen_image_script>();
-		fix.open_fullscreen(gram_data.tex_array_feed.ContainsKey(gram_data.other_issue_num) ? gram_data.tex_array_feed[gram_data.other_issue_num] : tex);
+		fullscreen_image_script _fullscreen_image_script	= FindObjectOfType<fullscreen_image_script>();
+		_fullscreen_image_script.open_fullscreen(gram_data.tex_array_feed.ContainsKey(gram_data.other_issue_num) ? gram_data.tex_array_feed[gram_data.other_issue_num] : tex);
 	}
 }
