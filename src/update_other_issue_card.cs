@@ -54,12 +54,12 @@ public class update_other_issue_card : MonoBehaviour
 
 		List<string> specificIssueInfo	= gram_data.other_issues_dict[issue_num];
 
-		issue_id					= int.Parse(specificIssueInfo[0].ToString());
-		issue_title.text			= specificIssueInfo[1].ToString();
-		issue_description.text		= specificIssueInfo[2].ToString();
-		image_url					= specificIssueInfo[3].ToString();
-		created_on.text				= "Created On : "+specificIssueInfo[4].ToString();
-		status						= int.Parse(specificIssueInfo[5].ToString());
+		issue_id					= int.Parse(specificIssueInfo[0]);
+		issue_title.text			= specificIssueInfo[1];
+		issue_description.text		= specificIssueInfo[2];
+		image_url					= specificIssueInfo[3];
+		created_on.text				= "Created On : "+specificIssueInfo[4];
+		status						= int.Parse(specificIssueInfo[5]);
 
 		if (gram_data.tex_name_array_feed.ContainsValue("/feeds_"+issue_num)) 
 		{
