@@ -433,16 +433,13 @@ public class main_script : MonoBehaviour {
         string url = "http://www.issue-reports.example/GRAM/v1/verifyotp";
         string localapikey = PlayerPrefs.GetString("User_ApiKey");
 
-        string x = otp_val.text;
-
         WWWForm www_Form = new WWWForm();
-        www_Form.AddField("otp", x.ToString());
+        www_Form.AddField("otp", otp_val.text);
 
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Authorization", localapikey);
 
-        byte[] bdata = www_Form.data;
-        WWW www = new WWW(url, bdata, headers);
+        WWW www = new WWW(url, www_Form.data, headers);
         StartCoroutine(WaitForVerification(www));
     }
     IEnumerator WaitForVerification(WWW www)
@@ -543,8 +540,6 @@ public class main_script : MonoBehaviour {
         {
             imagePath = path;
 
-            Texture2D photo = img;
-
             int originWidth = img.width;
             int originHeight = img.height;
             int frameWidth = 256; //keep width fixed and leave only height
@@ -560,8 +555,8 @@ public class main_script : MonoBehaviour {
             }
 
 
-            float ratio = (float)originHeight / (float)originWidth;
-            frameHeight = Mathf.FloorToInt((ratio * (float)frameWidth));
+            float ratio = (float)originHeight / originWidth;
+            frameHeight = Mathf.FloorToInt(ratio * frameWidth);
 
 
             TextureScale.Bilinear(img, frameWidth, frameHeight);  //Resize textures to optimize image upload
@@ -603,8 +598,8 @@ public class main_script : MonoBehaviour {
             }
 
 
-            float ratio = (float)originHeight / (float)originWidth;
-            frameHeight = Mathf.FloorToInt((ratio * (float)frameWidth));
+            float ratio = (float)originHeight / originWidth;
+            frameHeight = Mathf.FloorToInt(ratio * frameWidth);
 
 
 
@@ -732,8 +727,8 @@ public class main_script : MonoBehaviour {
 
 
         WWWForm www_Form = new WWWForm();
-        www_Form.AddField("task", title.text.ToString());
-        www_Form.AddField("taskdescription", description.text.ToString());
+        www_Form.AddField("task", title.text);
+        www_Form.AddField("taskdescription", description.text);
         www_Form.AddField("lat", NativeToolkit.GetLatitude().ToString());
         www_Form.AddField("lng", NativeToolkit.GetLongitude().ToString());
         www_Form.AddField("pincode", PlayerPrefs.GetString("User_Pincode", "0"));
@@ -741,8 +736,7 @@ public class main_script : MonoBehaviour {
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers.Add("Authorization", api_key);
 
-        byte[] bdata = www_Form.data;
-        WWW www = new WWW(url, bdata, headers);
+        WWW www = new WWW(url, www_Form.data, headers);
 
         StartCoroutine(WaitForReportingMsg(www));
 
@@ -955,8 +949,6 @@ public class main_script : MonoBehaviour {
                             break;
                         }
 
-                        int _i = i;
-
                         List<string> _list = new List<string>();
                         _list.Add(issue["id"].ToString());
                         _list.Add(issue["task"].ToString());
@@ -967,7 +959,7 @@ public class main_script : MonoBehaviour {
                         _list.Add("none");
                         _list.Add(PlayerPrefs.GetString("User_ApiKey_Report", "none"));
 
-                        gram_data.my_issues_dict.Add(_i, _list);
+                        gram_data.my_issues_dict.Add(i, _list);
 
                         //Only add new url indexes for caching
                         if (temp_dict_reports.ContainsKey(i))
@@ -976,11 +968,11 @@ public class main_script : MonoBehaviour {
 
                             List<string> temp_list = temp_dict_reports[i];
 
-                            string img_url = temp_list[3].ToString();
-                            string api_key = temp_list[7].ToString();
+                            string img_url = temp_list[3];
+                            string api_key = temp_list[7];
 
 
-                            if (_list[7].ToString() != api_key || _list[3].ToString() != img_url)
+                            if (_list[7] != api_key || _list[3] != img_url)
                             {
 
                                 gram_data.cache_indexes_myreport.Add(i);
@@ -1157,8 +1149,6 @@ public class main_script : MonoBehaviour {
                             break;
                         }
 
-                        int _i = i;
-
                         List<string> _list = new List<string>();
                         _list.Add(issue["id"].ToString());
                         _list.Add(issue["task"].ToString());
@@ -1169,7 +1159,7 @@ public class main_script : MonoBehaviour {
                         _list.Add("none");
                         _list.Add(PlayerPrefs.GetString("User_ApiKey_Feed", "none"));
 
-                        gram_data.other_issues_dict.Add(_i, _list);
+                        gram_data.other_issues_dict.Add(i, _list);
 
 
 
@@ -1181,11 +1171,11 @@ public class main_script : MonoBehaviour {
 
                             List<string> temp_list = temp_dict_feeds[i];
 
-                            string img_url = temp_list[3].ToString();
-                            string api_key = temp_list[7].ToString();
+                            string img_url = temp_list[3];
+                            string api_key = temp_list[7];
 
 
-                            if (_list[7].ToString() != api_key || _list[3].ToString() != img_url)
+                            if (_list[7] != api_key || _list[3] != img_url)
                             {
 
                                 gram_data.cache_indexes_feed.Add(i);
