@@ -72,7 +72,7 @@ public class scene
 		s.my_card = s.add<update_my_issue_card>(s.add_object("my_card"));
 		s.feed_card = s.add<update_other_issue_card>(s.add_object("feed_card"));
 		s.add<cache_images>(s.add_object("cache_images"));
-		s.main.upload_pic.sprite = s.my_card.issue_image.sprite = s.feed_card.issue_image.sprite = Sprite.Create(s.placeholder, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+		s.main.upload_pic.sprite = s.my_card.issue_image.sprite = s.feed_card.issue_image.sprite = Sprite.Create(s.placeholder, new Rect(0, 0, s.placeholder.width, s.placeholder.height), new Vector2(0.5f, 0.5f));
 		s.run("OnEnable");
 		s.run("Start");
 		return s;
